@@ -5,7 +5,7 @@ using System.Web;
 using System.Web.Services;
 using System.Web.Services.Description;
 using System.Web.Services.Protocols;
-using cz.belletix.db;
+using cz.ctgroup.db;
 
 namespace velroNix
 {
