@@ -108,7 +108,7 @@ namespace velroNix
                     + "from rm_partner p\r\n"
                     + "left join rm_partnerex px on px.idpartner = p.idpartner\r\n"
                     + "left join rm_partnertype pt on pt.idpartnertype = p.idpartnertype\r\n"
-                    + "left join rm_partnertype pt2 on pt2.idpartnertype = p.idpartnertype2";
+                    + "left join rm_partnertype pt2 on pt2.idpartnertype = p.idpartnertype2 where 1 = 1";
 
                 // zpracování dotazu(masky.
                 foreach (SearchMask mask in Mask)
@@ -117,14 +117,14 @@ namespace velroNix
 
                     switch (mask.Code.ToUpper())
                     {
-                        case "ID": sql += " where p.code LIKE @" + mask.Code; pc.AddString(mask.Code, value); break;
-                        case "NAME": sql += " where (upper(p.name) LIKE @" + mask.Code + " or upper(p.surname) LIKE @" + mask.Code + ")"; pc.AddString(mask.Code, value); break;
-                        case "RC": sql += " where upper(p.identificationnumber) LIKE @" + mask.Code; pc.AddString(mask.Code, value); break;
-                        case "IC": sql += " where upper(p.identnumber) LIKE @" + mask.Code; pc.AddString(mask.Code, value); break;
-                        case "BIRTHDATE": sql += " where p.born = @" + mask.Code; pc.AddDatetime(mask.Code, mask.Value); break;
+                        case "ID": sql += " and p.code LIKE @" + mask.Code; pc.AddString(mask.Code, value); break;
+                        case "NAME": sql += " and (upper(p.name) LIKE @" + mask.Code + " or upper(p.surname) LIKE @" + mask.Code + ")"; pc.AddString(mask.Code, value); break;
+                        case "RC": sql += " and upper(p.identificationnumber) LIKE @" + mask.Code; pc.AddString(mask.Code, value); break;
+                        case "IC": sql += " and upper(p.identnumber) LIKE @" + mask.Code; pc.AddString(mask.Code, value); break;
+                        case "BIRTHDATE": sql += " and p.born = @" + mask.Code; pc.AddDatetime(mask.Code, mask.Value); break;
                         // zde jsou dohledáni z našeho LOCAL CODE. V operativním provozu je asi lepší dohledávat přes IDENTIFICATION NUMBER, ale zákazník je toho názoru, že svůj soubor s subjekty
                         // bude zadávat pod ID objektu(těch vazebních). Proto je nutné jej mít v IdentificationNumber jako nějakou pseudo da to odpovídá jednomu objektu(např bráno ze zápůjčky konkrétní negativní zpracování.
-                        case "LOCALCODE": sql += " where TO_CHAR(p.idpartner) = @" + mask.Code; pc.AddString(mask.Code, value); break;
+                        case "LOCALCODE": sql += " and TO_CHAR(p.idpartner) = @" + mask.Code; pc.AddString(mask.Code, value); break;
                         default: throw new Exception(string.Format("Atribut {0} není podporován", mask.Code));
                     }
                 }
