@@ -87,6 +87,7 @@ CREATE TABLE rm_partnerex (
     idpartner INT PRIMARY KEY,
     bornplace VARCHAR2(100),
     courttype VARCHAR2(100),
+    courtplace VARCHAR2(100),
     courtenclosure VARCHAR2(100),
     phone VARCHAR2(50)
 );

@@ -119,7 +119,7 @@ namespace velroNix
             {
                 ParameterCollection pc = new ParameterCollection(DB);
 
-                string strSQL = "select * from rm_attachment where idattachment = @FILEID";
+                string strSQL = "select * from rm_attachment where idattachment = @FILEID and validto > sysdate";
                 pc.AddInt("FILEID", FileId);
 
                 DataTable dataTable = DB.GetDataTable(strSQL, pc);
@@ -179,7 +179,7 @@ namespace velroNix
             {
                 ParameterCollection pc = new ParameterCollection(DB);
 
-                string strSQL = "select * from rm_attachment where idattachment = @FILEID";
+                string strSQL = "select * from rm_attachment where idattachment = @FILEID and validto > sysdate";
                 pc.AddInt("FILEID", FileId);
 
                 DataTable dataTable = DB.GetDataTable(strSQL, pc);
@@ -230,7 +230,7 @@ namespace velroNix
                 ParameterCollection pc = new ParameterCollection(DB);
 
                 pc.AddInt("FILEID", FileId);
-                object obj = DB.GetObject("select content from rm_attachment where idattachment = @FILEID", pc);
+                object obj = DB.GetObject("select content from rm_attachment where idattachment = @FILEID and validto > sysdate", pc);
                 byte[] obj2 = (byte[])obj;
 
                 Content = (byte[])obj2;

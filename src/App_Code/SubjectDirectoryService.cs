@@ -101,7 +101,7 @@ namespace velroNix
 
                 // základní sql, podmínky se doplní dle zadání
                 string sql =
-                    "select p.*,px.bornplace,px.courttype || decode (px.courttype, null, '',  ' soudem v ' || px.courttype) RegistrationCourt,px.courtenclosure,\r\n"
+                    "select p.*,px.bornplace,px.courttype || decode (px.courttype, null, '',  ' soudem v ' || px.courtplace) RegistrationCourt,px.courtenclosure,\r\n"
                     + "px.phone,pt.code partnertypecode, pt2.code partnertypecode2,\r\n"
                     + "(select name from rm_country c where c.idcountry = p.idcountry) country,\r\n"
                     + "(select name from rm_legalform lf where lf.idlegalform = p.idlegalform) legalform\r\n"

@@ -40,13 +40,21 @@ public class FileStoreServiceTests
     }
 
     [Fact]
-    public void DeleteFileEndsValidityOfKnownIdOnly()
+    public void DeletedFileIsNoLongerServedAndUnknownIdIsRefused()
     {
         int fileId = Save("smazat.txt", new byte[] { 1, 2, 3 });
 
         BaseService.Status status = service.DeleteFile(fileId);
         Assert.Equal(BaseService.StatusCode.OK, status.Code);
         Assert.Equal("Pouze vrací OK", status.Message[0].Value);
+
+        FileStoreService.File file;
+        Assert.Equal("Soubor nenalezen", service.GetFile(fileId, out file).Message[0].Value);
+        FileStoreService.FileHeader header;
+        Assert.Equal(BaseService.StatusCode.ERROR, service.GetFileHeader(fileId, out header).Code);
+        byte[] content;
+        service.GetFileContent(fileId, out content);
+        Assert.Null(content);
 
         status = service.DeleteFile(999999);
         Assert.Equal(BaseService.StatusCode.ERROR, status.Code);

@@ -12,7 +12,7 @@ public class SubjectData
             "insert into rm_legalform values (1, 's.r.o.')",
             "insert into rm_partner (idpartner, code, surname, firstname1, born, identificationnumber, idpartnertype, idcountry) values (1, '1001', 'Novák', 'Jan', '1980-03-15', '800315/1234', 1, 1)",
             "insert into rm_partner (idpartner, code, name, identnumber, identificationnumber, idpartnertype, idpartnertype2, idcountry, idlegalform) values (2, '1002', 'Novák Stavby', '12345678', '900101/0001', 2, 3, 1, 1)",
-            "insert into rm_partnerex (idpartner, courttype, courtenclosure, phone) values (2, 'Krajským', 'C 123', '777123456')");
+            "insert into rm_partnerex (idpartner, courttype, courtplace, courtenclosure, phone) values (2, 'Krajským', 'Brně', 'C 123', '777123456')");
     }
 }
 
@@ -52,6 +52,7 @@ public class SubjectDirectoryServiceTests : IClassFixture<SubjectData>
         Assert.Equal("Novák Stavby", subject.Name);
         Assert.Equal("PO", subject.SubjectType);
         Assert.Equal("s.r.o.", subject.Attribute.Single(a => a.Code == "LegalForm").Value);
+        Assert.Equal("Krajským soudem v Brně", subject.Attribute.Single(a => a.Code == "RegistrationCourt").Value);
 
         Assert.Equal(BaseService.StatusCode.OK, service.GetLocalSubject("2", out subject).Code);
         Assert.Equal(1002, subject.Id);
