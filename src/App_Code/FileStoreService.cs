@@ -132,10 +132,7 @@ namespace velroNix
 
                     ParameterCollection pc2 = new ParameterCollection(DB);
                     pc2.AddInt("FILEID", FileId);
-                    object obj = DB.GetObject("select content from rm_attachment where idattachment = @FILEID", pc2);
-                    byte[] obj2 = (byte[])obj;
-
-                    File.Content = (byte[])obj2;
+                    File.Content = (byte[])DB.GetObject("select content from rm_attachment where idattachment = @FILEID", pc2);
 
                     FileHeader iFileHeader = new FileHeader();
 
@@ -230,10 +227,7 @@ namespace velroNix
                 ParameterCollection pc = new ParameterCollection(DB);
 
                 pc.AddInt("FILEID", FileId);
-                object obj = DB.GetObject("select content from rm_attachment where idattachment = @FILEID and validto > sysdate", pc);
-                byte[] obj2 = (byte[])obj;
-
-                Content = (byte[])obj2;
+                Content = (byte[])DB.GetObject("select content from rm_attachment where idattachment = @FILEID and validto > sysdate", pc);
 
                 Log.Write(" < GetFileContent OK");
                 return GetStatus(StatusCode.OK);
