@@ -138,7 +138,6 @@ namespace velroNix
                 foreach (DataRow dr in dt.Rows)
                 {
                     int idpartner = Convert.ToInt32(dr["idpartner"]);
-                    string SubjectTypeCode = dr["partnertypecode"].ToString();
 
                     Subject iSubject = new Subject();
                     try { iSubject.Id = Convert.ToInt32(dr["code"]); }
