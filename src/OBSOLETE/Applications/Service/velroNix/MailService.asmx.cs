@@ -38,12 +38,12 @@ public class MailService : BaseService
 		    {
 			    System.Web.Mail.SmtpMail.SmtpServer = GetSmtpServer();
 
-			    System.Web.Mail.MailMessage MailX = new System.Web.Mail.MailMessage();
-			    MailX.From = Sender;
-			    MailX.To = s;
-			    MailX.Subject = Subject;
-                MailX.Body = Body;
-			    System.Web.Mail.SmtpMail.Send(MailX);
+			    System.Web.Mail.MailMessage Mail = new System.Web.Mail.MailMessage();
+			    Mail.From = Sender;
+			    Mail.To = s;
+			    Mail.Subject = Subject;
+                Mail.Body = Body;
+			    System.Web.Mail.SmtpMail.Send(Mail);
 		    }
 
 		    return GetStatus(StatusCode.OK);
