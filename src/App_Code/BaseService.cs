@@ -161,7 +161,7 @@ namespace velroNix
             for (int i = 0; i < strings.Length; i++)
             {
                 if (i > 0) concatenatedStrings += ",";
-                concatenatedStrings += "'" + strings[i].ToString().Replace("'", "''") + "'";
+                concatenatedStrings += "'" + strings[i].Replace("'", "''") + "'";
             }
 
             return concatenatedStrings;
